@@ -5,8 +5,6 @@ namespace Evvovik.DentalPortal.Common.Tools.WibuCodeMeterReader
 
     using Evvovik.Connect.Logging.Interfaces;
 
-    using WibuCmNET;
-
     /// <summary>
     ///     Maintains entries from a license including validity periods
     /// </summary>
