@@ -135,6 +135,7 @@ namespace Evvovik.DentalPortal.Common.Tools.WibuCodeMeterReader
                            ActivationDate = info.ActivationTime.GetDateTime(),
                            ExpirationDate = info.ExpirationTime.GetDateTime(),
                            FeatureMap = info.FeatureMap.ToString(CultureInfo.InvariantCulture),
+                           FirmCode = (int)info.FirmCode,
                            UnitCounter = info.UnitCounter,
                            ProductItemRef = info.ProductItemRef,
                        };
