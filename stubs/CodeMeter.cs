@@ -71,7 +71,6 @@ namespace CodeMeter
     {
         internal readonly List<CmBoxInfo> Boxes = new List<CmBoxInfo>();
         internal readonly List<CmBoxEntry2> Entries = new List<CmBoxEntry2>();
-        internal bool Released;
     }
 
     public class Api
@@ -131,21 +130,17 @@ namespace CodeMeter
 
         public void CmRelease(HCMSysEntry handle)
         {
-            handle.Released = true;
+            handle.Boxes.Clear();
+            handle.Entries.Clear();
         }
 
         public CmBoxInfo[] CmGetBoxes(HCMSysEntry handle, CmGetBoxesOption option)
         {
-            return IsOpen(handle) ? handle.Boxes.ToArray() : new CmBoxInfo[0];
+            return handle.Boxes.ToArray();
         }
 
         public CmBoxEntry2[] CmGetBoxContents2(HCMSysEntry handle, CmGetBoxContentsOption option, uint firmCode, CmBoxInfo box)
         {
-            if (!IsOpen(handle))
-            {
-                return new CmBoxEntry2[0];
-            }
-
             switch ((int)option)
             {
                 case 1:
@@ -155,16 +150,6 @@ namespace CodeMeter
                 default:
                     return handle.Entries.ToArray();
             }
-        }
-
-        private bool IsOpen(HCMSysEntry handle)
-        {
-            if (handle.Released)
-            {
-                _lastErrorText = "The CodeMeter handle has been released";
-            }
-
-            return !handle.Released;
         }
 
         private static CmTime ParseTime(string text)
