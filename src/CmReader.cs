@@ -19,7 +19,7 @@ namespace Evvovik.DentalPortal.Common.Tools.WibuCodeMeterReader
         private bool _alreadyDisposed;
         private readonly Api _cm;
         private readonly CmAccess _cmaccess;
-        private readonly HCMSysEntry _hcmse;
+        private readonly HCMSysEntry _handle;
 
         public void Dispose()
         {
@@ -38,7 +38,7 @@ namespace Evvovik.DentalPortal.Common.Tools.WibuCodeMeterReader
             // A call with false releases nothing and only marks the reader disposed.
             if (isDisposing)
             {
-                _cm.CmRelease(_hcmse);
+                _cm.CmRelease(_handle);
             }
 
             _alreadyDisposed = true;
@@ -48,11 +48,11 @@ namespace Evvovik.DentalPortal.Common.Tools.WibuCodeMeterReader
         {
             _cm = new Api();
             _cmaccess = new CmAccess { Ctrl = (CmAccess.Option)0x80000 };
-            _hcmse = _cm.CmAccess((CmAccessOption)0, _cmaccess);
+            _handle = _cm.CmAccess((CmAccessOption)0, _cmaccess);
 
             // A null handle means access failed; logging and throwing here means any constructed
             // reader holds a handle.
-            if (_hcmse == null)
+            if (_handle == null)
             {
                 var errorMsg = "CmReader initialization failed: " + _cm.CmGetLastErrorText();
                 Log.Log.Error(errorMsg);
@@ -80,27 +80,27 @@ namespace Evvovik.DentalPortal.Common.Tools.WibuCodeMeterReader
 
         internal CmBoxInfo[] GetCmBoxes()
         {
-            var cmBoxes = _cm.CmGetBoxes(_hcmse, (CmGetBoxesOption)0);
+            var cmBoxes = _cm.CmGetBoxes(_handle, (CmGetBoxesOption)0);
             return cmBoxes;
         }
 
         internal List<CmBoxEntry2> GetBoxInfos(CmBoxInfo boxInfo, uint firmCode)
         {
-            var tmpBoxContent = _cm.CmGetBoxContents2(_hcmse, (CmGetBoxContentsOption)2, 0u, boxInfo);
+            var tmpBoxContent = _cm.CmGetBoxContents2(_handle, (CmGetBoxContentsOption)2, 0u, boxInfo);
 
             return tmpBoxContent.ToList();
         }
 
         internal List<CmBoxEntry2> GetAllBoxInfos()
         {
-            var boxContent = _cm.CmGetBoxContents2(_hcmse, (CmGetBoxContentsOption)0, 0u, null);
+            var boxContent = _cm.CmGetBoxContents2(_handle, (CmGetBoxContentsOption)0, 0u, null);
 
             return boxContent.ToList();
         }
 
         internal List<CmBoxEntry2> GetAllInfosForFirmCode(uint firmCode)
         {
-            var boxContent = _cm.CmGetBoxContents2(_hcmse, (CmGetBoxContentsOption)1, firmCode, null);
+            var boxContent = _cm.CmGetBoxContents2(_handle, (CmGetBoxContentsOption)1, firmCode, null);
 
             return boxContent.ToList();
         }
