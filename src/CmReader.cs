@@ -80,29 +80,22 @@ namespace Evvovik.DentalPortal.Common.Tools.WibuCodeMeterReader
 
         internal CmBoxInfo[] GetCmBoxes()
         {
-            var cmBoxes = _cm.CmGetBoxes(_handle, (CmGetBoxesOption)0);
-            return cmBoxes;
+            return _cm.CmGetBoxes(_handle, (CmGetBoxesOption)0);
         }
 
         internal List<CmBoxEntry2> GetBoxInfos(CmBoxInfo boxInfo, uint firmCode)
         {
-            var tmpBoxContent = _cm.CmGetBoxContents2(_handle, (CmGetBoxContentsOption)2, 0u, boxInfo);
-
-            return tmpBoxContent.ToList();
+            return _cm.CmGetBoxContents2(_handle, (CmGetBoxContentsOption)2, 0u, boxInfo).ToList();
         }
 
         internal List<CmBoxEntry2> GetAllBoxInfos()
         {
-            var boxContent = _cm.CmGetBoxContents2(_handle, (CmGetBoxContentsOption)0, 0u, null);
-
-            return boxContent.ToList();
+            return _cm.CmGetBoxContents2(_handle, (CmGetBoxContentsOption)0, 0u, null).ToList();
         }
 
         internal List<CmBoxEntry2> GetAllInfosForFirmCode(uint firmCode)
         {
-            var boxContent = _cm.CmGetBoxContents2(_handle, (CmGetBoxContentsOption)1, firmCode, null);
-
-            return boxContent.ToList();
+            return _cm.CmGetBoxContents2(_handle, (CmGetBoxContentsOption)1, firmCode, null).ToList();
         }
 
         public IEnumerable<string> GetSerialsOfDongles()
